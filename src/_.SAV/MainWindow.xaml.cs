@@ -115,6 +115,15 @@ namespace PeShell
         {
 
             ReadIni();                  // Read Ini File
+            if (TaskUSB)                // USB events
+            {
+                ManagementEventWatcher USBInserted = new ManagementEventWatcher("root\\CIMV2", "SELECT * FROM __InstanceCreationEvent WITHIN 2 WHERE TargetInstance ISA 'Win32_USBHub'");
+                USBInserted.EventArrived += DeviceInsertedEvent;
+                USBInserted.Start();
+                ManagementEventWatcher USBRemoved = new ManagementEventWatcher("root\\CIMV2", "SELECT * FROM __InstanceDeletionEvent WITHIN 2 WHERE TargetInstance ISA 'Win32_USBHub'");
+                USBRemoved.EventArrived += DeviceRemovedEvent;
+                USBRemoved.Start();
+            }
             CreateCmdButton();          // create CMD
             CreateQuickIcon();          // create QuickIcon
 
@@ -148,9 +157,9 @@ namespace PeShell
             StartPath = "";
 
             Settings.KeybDisplay[0] = "en-US";
-            Settings.KeybLayout[0] = "0809:00000809";
+            Settings.KeybLayout[0] = "0409:00000409";
             Settings.KeybDisplay[1] = "en-GB";
-            Settings.KeybLayout[1] = "0409:00000409";
+            Settings.KeybLayout[1] = "0809:00000809";
             Settings.KeybDisplay[2] = "fr-FR";
             Settings.KeybLayout[2] = "040c:0000040c";
             Settings.KeybDisplay[3] = "de-DE";
@@ -643,7 +652,7 @@ namespace PeShell
                 Win_Settings.Topmost = true;
                 Win_Settings.Show();
 
-                DispatcherTimer WaitSettings = new DispatcherTimer();
+                WaitSettings = new DispatcherTimer();
                 WaitSettings.Interval = TimeSpan.FromSeconds(1);
                 WaitSettings.Tick += CheckApplyChange;
                 WaitSettings.Start();

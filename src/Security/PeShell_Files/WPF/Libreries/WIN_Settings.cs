@@ -342,7 +342,7 @@ namespace PeShell
             Settings.BrowseFile = false;
             if (Start_Path_x64.Content != null) { Settings.BrowsePreviousPath = Start_Path_x64.Content.ToString();
                 if (Settings.BrowsePreviousPath.StartsWith("\\")) { Settings.BrowsePreviousPath = Settings.RootPath + Settings.BrowsePreviousPath; }
-                if (Directory.Exists(Settings.StartPath_x64) == false) { Settings.BrowsePreviousPath = ""; Start_Path_x64.Content = null; }
+                if (Directory.Exists(Settings.BrowsePreviousPath) == false) { Settings.BrowsePreviousPath = ""; Start_Path_x64.Content = null; }
             }
             else { Settings.BrowsePreviousPath = ""; }
 
@@ -472,7 +472,7 @@ namespace PeShell
             wAbout.ShowDialog();
         }
 
-        private void radioButton_Checked(object sender, RoutedEventArgs e) { }
+        private void radioButton_Checked(object sender, RoutedEventArgs e) { Settings.ActualKeyb = int.Parse(((RadioButton)sender).Name.Replace("RadBtn", "")); }
 
         private void WMI_Default_Search(object sender, RoutedEventArgs e)
         {
