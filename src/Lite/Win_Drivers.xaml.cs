@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using System.IO;
+using System.Linq;
 using System.Management;
 using System.Diagnostics;
 using System.Threading.Tasks;
@@ -94,7 +95,7 @@ namespace PeShell
                             try
                             {
                                 string[] MatchFolders = Directory.GetDirectories(FullDriversPath, "*" + ModelSearch + "*", SearchOption.TopDirectoryOnly);
-                                foreach (string MatchFolder in MatchFolders)
+                                foreach (string MatchFolder in (TaskFolderALL && Directory.Exists(FullDriversAllPath)) ? MatchFolders.Concat(new[] { FullDriversAllPath }) : MatchFolders)
                                 {
                                     LogThis("Folder", "String \"" + ModelSearch + "\" found in \"" + MatchFolder + "\" folder name.");
                                     string[] Matchfiles = Directory.GetFiles(MatchFolder, "*.inf", SearchOption.AllDirectories);

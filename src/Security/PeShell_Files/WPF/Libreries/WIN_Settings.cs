@@ -142,7 +142,7 @@ namespace PeShell
                 }
                 myFile.Close();
 
-                if (IniLine < 8) { NewPath[IniLine + 1].Visibility = Visibility.Visible; }
+                if (IniLine <= 9) { NewPath[IniLine].Visibility = Visibility.Visible; }
             }
         }
 
