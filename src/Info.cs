@@ -276,8 +276,8 @@ namespace PeShell
                 }
                 try
                 {
-                    Hard_ProcL2.Text = Proc_Info.GetPropertyValue("L2CacheSize").ToString() + " Mo";
-                    Hard_ProcL3.Text = Proc_Info.GetPropertyValue("L3CacheSize").ToString() + " Mo";
+                    Hard_ProcL2.Text = (Double.Parse(Proc_Info.GetPropertyValue("L2CacheSize").ToString()) / 1024).ToString() + " Mo";
+                    Hard_ProcL3.Text = (Double.Parse(Proc_Info.GetPropertyValue("L3CacheSize").ToString()) / 1024).ToString() + " Mo";
                 }
                 catch
                 {
@@ -398,7 +398,6 @@ namespace PeShell
                     GridHDD.Children.Add(HDD_Label);
 
                     // Création textblock 2
-                    GridHDD.RowDefinitions.Add(new RowDefinition());
                     TextBlock HDD_Size = new TextBlock();
                     //  Options
                     HDD_Size.FontSize = 12;
@@ -423,7 +422,6 @@ namespace PeShell
                     GridHDD.Children.Add(HDD_Size);
 
                     // Création textblock 3
-                    GridHDD.RowDefinitions.Add(new RowDefinition());
                     TextBlock HDD_Model = new TextBlock();
                     //  Options
                     HDD_Model.FontSize = 12;
@@ -448,7 +446,6 @@ namespace PeShell
                     GridHDD.Children.Add(HDD_Model);
 
                     // Création textblock 4
-                    GridHDD.RowDefinitions.Add(new RowDefinition());
                     TextBlock HDD_Parts = new TextBlock();
                     //  Options
                     HDD_Parts.FontSize = 12;

@@ -88,7 +88,8 @@ namespace PeShell
                         LogThis("WMI", "\"" + WMIClass + "\" class exist.");
                         try
                         {
-                            string ModelSearch = wmi.GetPropertyValue(WMIItem).ToString().Substring(0, WMICar);
+                            string ModelSearch = wmi.GetPropertyValue(WMIItem).ToString();
+                            ModelSearch = ModelSearch.Substring(0, Math.Min(WMICar, ModelSearch.Length));
                             string[] directories = Directory.GetDirectories(FullDriversPath);
                             LogThis("WMI", "\"" + WMIItem + "\" item exist in \"" + WMIClass + "\" Class.");
                             // Folder search.
@@ -610,8 +611,8 @@ namespace PeShell
         public string GetErrorNumber(string ErrorText)
         {
             int FirstIndex = ErrorText.IndexOf("(Error ");
-            int LastIndex = ErrorText.IndexOf(")");
-            if (LastIndex > FirstIndex)
+            int LastIndex = ErrorText.IndexOf(")", FirstIndex + 1);
+            if (FirstIndex > -1 && LastIndex > FirstIndex)
             {
                 string ErrorNum = ErrorText.Substring(FirstIndex, LastIndex - FirstIndex).Replace("(Error ", "");
                 return (ErrorNum);

@@ -484,6 +484,7 @@ namespace PeShell
                 System.Drawing.Bitmap Bitmap = FileIcon.ToBitmap();
                 MemoryStream ImageStream = new MemoryStream();
                 Bitmap.Save(ImageStream, System.Drawing.Imaging.ImageFormat.Png);
+                Bitmap.Dispose(); FileIcon.Dispose();
                 ImageStream.Seek(0, SeekOrigin.Begin);
                 PngBitmapDecoder decoder = new PngBitmapDecoder(ImageStream, BitmapCreateOptions.None, BitmapCacheOption.Default);
                 File_Logo.Source = decoder.Frames[0];
@@ -585,14 +586,16 @@ namespace PeShell
             int i = 0;
 
             TempPath = FolderList[0] + "\\";
-            Result = Path_Dict.First(x => x.Value == TempPath).Key;
+            Result = Path_Dict.FirstOrDefault(x => x.Value == TempPath).Key;
+            if (Result == null) { return; }
             Button_Dict[Result].RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
             
             i = 1;
             while (i<FolderList.Length)
             {
                 TempPath = TempPath + FolderList[i];
-                Result = Path_Dict.First(x => x.Value == TempPath).Key;
+                Result = Path_Dict.FirstOrDefault(x => x.Value == TempPath).Key;
+                if (Result == null) { return; }
                 Button_Dict[Result].RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
                 Button_Dict[Result].Focus();
                 TempPath = TempPath + "\\";
@@ -602,8 +605,9 @@ namespace PeShell
 
         private void SelectPreviousFile(string SelectedFile)
         {
-            string FileFullPath = Settings.BrowsePreviousPath + "\\" + Settings.BrowsePreviousFile;
-            string Result = File_Name_Dict.First(x => x.Value == FileFullPath).Key;
+            string FileFullPath = Path.Combine(Settings.BrowsePreviousPath, Settings.BrowsePreviousFile);
+            string Result = File_Name_Dict.FirstOrDefault(x => x.Value == FileFullPath).Key;
+            if (Result == null) { return; }
             Button_File_Dict[Result].RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
             Button_File_Dict[Result].Focus();
         }

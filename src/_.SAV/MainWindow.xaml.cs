@@ -404,6 +404,7 @@ namespace PeShell
 
                     MemoryStream stream = new MemoryStream();
                     bmp.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                    bmp.Dispose(); iconForFile.Dispose();
                     stream.Seek(0, SeekOrigin.Begin);
 
                     PngBitmapDecoder decoder = new PngBitmapDecoder(stream, BitmapCreateOptions.None, BitmapCacheOption.Default);

@@ -190,6 +190,7 @@ namespace PeShell
                                 Bitmap bmp = SmallIcon.ToBitmap();
                                 MemoryStream ms = new MemoryStream();
                                 bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                                bmp.Dispose(); SmallIcon.Dispose();
                                 ms.Seek(0, System.IO.SeekOrigin.Begin);
                                 System.Windows.Media.Imaging.PngBitmapDecoder decoder = new System.Windows.Media.Imaging.PngBitmapDecoder(ms, System.Windows.Media.Imaging.BitmapCreateOptions.None, System.Windows.Media.Imaging.BitmapCacheOption.Default);
                                 Icoton.Source = decoder.Frames[0];
@@ -252,7 +253,6 @@ namespace PeShell
                     Frank.StartInfo.Arguments = "\"" + PGT + "\"";
                     Frank.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
                     Frank.Start();
-                    Frank.WaitForExit();
                     Frank.Close();
                     break;
 
@@ -262,7 +262,6 @@ namespace PeShell
                     HA.StartInfo.Arguments = "\"" + PGT + "\"";
                     HA.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
                     HA.Start();
-                    HA.WaitForExit();
                     HA.Close();
 
                     break;

@@ -199,8 +199,9 @@ namespace PeShell
         }
 
         void EnableFolderALL() {
-            Task_FolderALL.Opacity = 0.5;
-            Task_FolderALL_Text.Opacity = 1;
+            Task_FolderALL_On.IsEnabled = true; Task_FolderALL_On.Opacity = 1;
+            Task_FolderALL_Off.IsEnabled = true; Task_FolderALL_Off.Opacity = 1;
+            Task_FolderALL.Opacity = 1; Task_FolderALL_Text.Opacity = 1;
         }
 
 // CHOOSE OPTION
@@ -515,8 +516,8 @@ namespace PeShell
                         }
                         else
                         {
-                            WMI_Car_Actual.Text = SearchString.Substring(0, chk_num);
-                            WMI_Model_Actual.Text = SearchString.Substring(chk_num); 
+                            WMI_Car_Actual.Text = SearchString.Substring(0, Math.Min(chk_num, SearchString.Length));
+                            WMI_Model_Actual.Text = SearchString.Substring(Math.Min(chk_num, SearchString.Length)); 
                         }
                     }
                     catch { WMI_Item.Foreground = Brushes.Red; WMI_Item.BorderBrush = Brushes.Red;
