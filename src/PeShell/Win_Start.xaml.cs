@@ -75,10 +75,10 @@ namespace PeShell
             Infos.RedirectStandardError = true;
             Infos.UseShellExecute = false;
             Infos.CreateNoWindow = true;
-            Process x = new Process();
-            x.StartInfo = Infos;
-            x.EnableRaisingEvents = true;
-            try { x.Start(); } catch { }
+            Process WpeutilProcess = new Process();
+            WpeutilProcess.StartInfo = Infos;
+            WpeutilProcess.EnableRaisingEvents = true;
+            try { WpeutilProcess.Start(); } catch { }
         }
         // Restart System
         public void RestartPE(object sender, MouseEventArgs e)
@@ -90,10 +90,10 @@ namespace PeShell
             Infos.RedirectStandardError = true;
             Infos.UseShellExecute = false;
             Infos.CreateNoWindow = true;
-            Process x = new Process();
-            x.StartInfo = Infos;
-            x.EnableRaisingEvents = true;
-            try { x.Start(); } catch { }
+            Process WpeutilProcess = new Process();
+            WpeutilProcess.StartInfo = Infos;
+            WpeutilProcess.EnableRaisingEvents = true;
+            try { WpeutilProcess.Start(); } catch { }
         }
 
         //-------------------------------------------------
@@ -163,57 +163,55 @@ namespace PeShell
 
 
                 // Lancement sous-dossiers
-                DirectoryInfo FaineantDir = new DirectoryInfo(MenuExplore[i].FullName);
-                DirectoryInfo[] Subdir = FaineantDir.GetDirectories();
-                foreach (System.IO.DirectoryInfo l in Subdir)
+                DirectoryInfo[] Subdir = MenuExplore[i].GetDirectories();
+                foreach (System.IO.DirectoryInfo IconFolder in Subdir)
                 {
                     string[] ExtType = { "*.exe", "*.hta", "*.vbs" };
                     foreach (string type in ExtType)
                     {
-                        DirectoryInfo HoboFile = new DirectoryInfo(l.FullName);
                         try
                         {
-                            System.IO.FileSystemInfo[] IconMenu = HoboFile.GetFiles(type);
-                            foreach (System.IO.FileSystemInfo HoboD in IconMenu)
+                            System.IO.FileSystemInfo[] IconMenu = IconFolder.GetFiles(type);
+                            foreach (System.IO.FileSystemInfo IconFile in IconMenu)
                             {
-                                System.Windows.Controls.Button Brand = new System.Windows.Controls.Button();
-                                Brand.Tag = HoboD.FullName;
-                                Brand.Click += new System.Windows.RoutedEventHandler(LaunchIcon);
-                                Brand.Style = (System.Windows.Style)this.Resources["StyleIconButton"];
-                                System.Windows.Controls.StackPanel MiniSta = new System.Windows.Controls.StackPanel();
-                                MiniSta.Orientation = Orientation.Vertical;
-                                MiniSta.Margin = new Thickness(0);
-                                Brand.Content = MiniSta;
-                                System.Windows.Controls.Image Icoton = new System.Windows.Controls.Image();
+                                System.Windows.Controls.Button IconButton = new System.Windows.Controls.Button();
+                                IconButton.Tag = IconFile.FullName;
+                                IconButton.Click += new System.Windows.RoutedEventHandler(LaunchIcon);
+                                IconButton.Style = (System.Windows.Style)this.Resources["StyleIconButton"];
+                                System.Windows.Controls.StackPanel IconStack = new System.Windows.Controls.StackPanel();
+                                IconStack.Orientation = Orientation.Vertical;
+                                IconStack.Margin = new Thickness(0);
+                                IconButton.Content = IconStack;
+                                System.Windows.Controls.Image IconImage = new System.Windows.Controls.Image();
                                 // Taking into account .vbs and .hta file extentions
-                                Icon SmallIcon = System.Drawing.Icon.ExtractAssociatedIcon(HoboD.FullName);
+                                Icon SmallIcon = System.Drawing.Icon.ExtractAssociatedIcon(IconFile.FullName);
                                 Bitmap bmp = SmallIcon.ToBitmap();
                                 MemoryStream ms = new MemoryStream();
                                 bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
                                 bmp.Dispose(); SmallIcon.Dispose();
                                 ms.Seek(0, System.IO.SeekOrigin.Begin);
                                 System.Windows.Media.Imaging.PngBitmapDecoder decoder = new System.Windows.Media.Imaging.PngBitmapDecoder(ms, System.Windows.Media.Imaging.BitmapCreateOptions.None, System.Windows.Media.Imaging.BitmapCacheOption.Default);
-                                Icoton.Source = decoder.Frames[0];
+                                IconImage.Source = decoder.Frames[0];
                                 // Select png if vbs or hta file
-                                if (System.IO.Path.GetExtension(Brand.Tag.ToString()) == ".vbs")
+                                if (System.IO.Path.GetExtension(IconButton.Tag.ToString()) == ".vbs")
                                 {
                                     BitmapImage myBitmapImage = new BitmapImage(new Uri("ExtVBS.png", UriKind.Relative));
-                                    Icoton.Source = myBitmapImage;
+                                    IconImage.Source = myBitmapImage;
                                 }
-                                if (System.IO.Path.GetExtension(Brand.Tag.ToString()) == ".hta")
+                                if (System.IO.Path.GetExtension(IconButton.Tag.ToString()) == ".hta")
                                 {
                                     BitmapImage myBitmapImage = new BitmapImage(new Uri("ExtHTA.png", UriKind.Relative));
-                                    Icoton.Source = myBitmapImage;
+                                    IconImage.Source = myBitmapImage;
                                 }
-                                Icoton.Width = 48;
-                                Icoton.HorizontalAlignment = HorizontalAlignment.Center;
-                                MiniSta.Children.Add(Icoton);
-                                System.Windows.Controls.TextBlock Ticoton = new System.Windows.Controls.TextBlock();
-                                Ticoton.Text = System.IO.Path.GetFileNameWithoutExtension(HoboD.FullName);
-                                Ticoton.HorizontalAlignment = HorizontalAlignment.Center;
-                                Ticoton.Style = (System.Windows.Style)this.Resources["StyleTextBlockIcon"];
-                                MiniSta.Children.Add(Ticoton);
-                                WrapMenu[i].Children.Add(Brand);
+                                IconImage.Width = 48;
+                                IconImage.HorizontalAlignment = HorizontalAlignment.Center;
+                                IconStack.Children.Add(IconImage);
+                                System.Windows.Controls.TextBlock IconText = new System.Windows.Controls.TextBlock();
+                                IconText.Text = System.IO.Path.GetFileNameWithoutExtension(IconFile.FullName);
+                                IconText.HorizontalAlignment = HorizontalAlignment.Center;
+                                IconText.Style = (System.Windows.Style)this.Resources["StyleTextBlockIcon"];
+                                IconStack.Children.Add(IconText);
+                                WrapMenu[i].Children.Add(IconButton);
                             }
                         }
 
@@ -230,15 +228,15 @@ namespace PeShell
         //------------------------------------------------- 
         public void LaunchIcon(object sender, RoutedEventArgs e)
         {
-            string PGT = (sender as System.Windows.Controls.Button).Tag.ToString();
-            string ExtType = System.IO.Path.GetExtension(PGT);
+            string IconPath = (sender as System.Windows.Controls.Button).Tag.ToString();
+            string ExtType = System.IO.Path.GetExtension(IconPath);
 
             switch (ExtType)
             {
                 case ".exe":
                     try
                     {
-                        Process.Start(PGT);
+                        Process.Start(IconPath);
                     }
                     catch (Exception ex)
                     {
@@ -248,26 +246,26 @@ namespace PeShell
 
                 case ".vbs":
 
-                    Process Frank = new Process();
-                    Frank.StartInfo.FileName = "cscript";
-                    Frank.StartInfo.Arguments = "\"" + PGT + "\"";
-                    Frank.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
-                    Frank.Start();
-                    Frank.Close();
+                    Process VbsProcess = new Process();
+                    VbsProcess.StartInfo.FileName = "cscript";
+                    VbsProcess.StartInfo.Arguments = "\"" + IconPath + "\"";
+                    VbsProcess.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
+                    VbsProcess.Start();
+                    VbsProcess.Close();
                     break;
 
                 case ".hta":
-                    Process HA = new Process();
-                    HA.StartInfo.FileName = "MSHTA";
-                    HA.StartInfo.Arguments = "\"" + PGT + "\"";
-                    HA.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
-                    HA.Start();
-                    HA.Close();
+                    Process HtaProcess = new Process();
+                    HtaProcess.StartInfo.FileName = "MSHTA";
+                    HtaProcess.StartInfo.Arguments = "\"" + IconPath + "\"";
+                    HtaProcess.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
+                    HtaProcess.Start();
+                    HtaProcess.Close();
 
                     break;
 
                 default:
-                    System.Windows.MessageBox.Show(PGT + "\n\r" + ExtType);
+                    System.Windows.MessageBox.Show(IconPath + "\n\r" + ExtType);
                     break;
 
             }
@@ -300,10 +298,10 @@ namespace PeShell
         // Shows the about box
         public void DisplayAboutBox(object sender, MouseEventArgs e)
         {
-            Window AboutBox1 = new About();
-            AboutBox1.Left = 300;
-            AboutBox1.Top = 160;
-            AboutBox1.ShowDialog();
+            Window AboutBox = new About();
+            AboutBox.Left = 300;
+            AboutBox.Top = 160;
+            AboutBox.ShowDialog();
         }
            
         // Product name shown in the title bar.
