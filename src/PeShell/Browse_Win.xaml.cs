@@ -40,8 +40,6 @@ namespace PeShell
 
         private void OnLoad(object sender, RoutedEventArgs e)
         {
-            double maxWidth = SystemParameters.PrimaryScreenWidth;
-            double maxHeight = SystemParameters.PrimaryScreenHeight;
             if (Settings.BrowseFile)
             {
                 Col_Files.Width = new GridLength(200, GridUnitType.Star);
@@ -86,7 +84,6 @@ namespace PeShell
             string driveLetterOnly;
             string VolumeName;
             string VolumeNameFull;
-            string StackName;
 
             string rootPath = (Settings.RootPath ?? "").Replace("\\", "\\\\").Replace("'", "\\'");
             ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM Win32_LogicalDisk where DeviceID ='" + rootPath + "'");
@@ -272,8 +269,8 @@ namespace PeShell
             bool IsSelectable;
             var dirInfo = new DirectoryInfo(SelectedFullPath);
             var dirInfoArr = dirInfo.GetDirectories();
-            int max = dirInfo.GetDirectories().Count();
-            if (max != 0)
+            int folderCount = dirInfo.GetDirectories().Count();
+            if (folderCount != 0)
             {
                 StackPanel stackPanelFolders = new StackPanel();
                 stackPanelFolders.Name = "List_" + SelectedItem;
@@ -285,7 +282,7 @@ namespace PeShell
                 IsScanned_Dict[SelectedItem] = true;
 
                 int i = 0;
-                int max2 = 0;
+                int subFolderCount = 0;
                 foreach (var dir in dirInfoArr)
                 {
                     i++;
@@ -296,16 +293,14 @@ namespace PeShell
                     if (Color_Mode.Contains("ReparsePoint")) { Color_Name = "Junction"; }
                     IsSelectable = true;
 
-                    DirectoryInfo dirInfoNext = new DirectoryInfo(dir.FullName);
                     try
                     {
-                        var dirNextArr = dirInfoNext.GetDirectories();
-                        max2 = dirInfoNext.GetDirectories().Count();
+                        subFolderCount = dir.GetDirectories().Count();
                     }
                     catch
                     {
                         IsSelectable = false;
-                        max2 = 0;
+                        subFolderCount = 0;
                     }
                     IsSelectable_Dict.Add(btName, IsSelectable);
 
@@ -326,7 +321,7 @@ namespace PeShell
                         Margin = new Thickness(5, 0, 0, 0),
                         Visibility = Visibility.Hidden
                     };
-                    if (max2 > 0)
+                    if (subFolderCount > 0)
                     {
                         Arrow_Off.Visibility = Visibility.Visible;
                         IsScanable_Dict.Add(btName, true);
@@ -353,7 +348,7 @@ namespace PeShell
                         Margin = new Thickness(5, 0, 0, 0),
                         Visibility = Visibility.Hidden
                     };
-                    if (max2 == 0)
+                    if (subFolderCount == 0)
                     {
                         Arrow_Empty.Visibility = Visibility.Visible;
                         IsScanable_Dict.Add(btName, false);
@@ -403,12 +398,12 @@ namespace PeShell
             string SelectedFullPath = Path_Dict[SelectedItem];
             var dirInfo = new DirectoryInfo(SelectedFullPath);
             var dirInfoArr = dirInfo.GetDirectories();
-            int max = dirInfo.GetDirectories().Count();
-            if (max != 0)
+            int folderCount = dirInfo.GetDirectories().Count();
+            if (folderCount != 0)
             {
                 IsScanned_Dict[SelectedItem] = true;
 
-                int max2 = 0;
+                int subFolderCount = 0;
                 foreach (var dir in dirInfoArr)
                 {
                     string Color_Name = "Folder";
@@ -416,15 +411,13 @@ namespace PeShell
                     if (Color_Mode.Contains("System") || Color_Mode.Contains("Hidden")) { Color_Name = "System"; }
                     if (Color_Mode.Contains("ReparsePoint")) { Color_Name = "Junction"; }
 
-                    DirectoryInfo dirInfoNext = new DirectoryInfo(dir.FullName);
                     try
                     {
-                        var dirNextArr = dirInfoNext.GetDirectories();
-                        max2 = dirInfoNext.GetDirectories().Count();
+                        subFolderCount = dir.GetDirectories().Count();
                     }
                     catch
                     {
-                        max2 = 0;
+                        subFolderCount = 0;
                     }
 
                     StackPanel stackPanelItems = new StackPanel();
@@ -464,9 +457,8 @@ namespace PeShell
             }
 
             int j = 0;
-            var dirInfo2 = new DirectoryInfo(SelectedFullPath);
-            var fileNext = dirInfo2.GetFiles("*.*");
-            foreach (var file in fileNext)
+            var files = dirInfo.GetFiles("*.*");
+            foreach (var file in files)
             {
                 j++;
                 string btName = "File_" + j;
