@@ -68,7 +68,6 @@ namespace PeShell
             string FullDriversPath = Settings.RootPath + Driverpath;
             string FullDriversAllPath = Settings.RootPath + Driverpath + "\\All";
 
-            var converter = new System.Windows.Media.BrushConverter();
             //Make sure we use devcon (and drvload) of the WinPE = no offlinemode of devcon
             string DevConPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "devcon.exe");
             File.WriteAllBytes(DevConPath, Properties.Resources.devcon);
@@ -174,13 +173,13 @@ namespace PeShell
                                                         string After_DrvLoad = "After_DrvLoad not read !!!";
                                                         try
                                                         {
-                                                            using (Process DrvLoaProcess = Process.Start(StartDrvLoad))
+                                                            using (Process DrvLoadProcess = Process.Start(StartDrvLoad))
                                                             {
-                                                                using (StreamReader reader = DrvLoaProcess.StandardOutput)
+                                                                using (StreamReader reader = DrvLoadProcess.StandardOutput)
                                                                 {
                                                                     After_DrvLoad = reader.ReadToEnd();
                                                                 }
-                                                                DrvLoaProcess.WaitForExit();
+                                                                DrvLoadProcess.WaitForExit();
                                                                 After_DrvLoad = After_DrvLoad.Replace(Environment.NewLine, "");
                                                                 if (After_DrvLoad != "") { LogThis("► Drvload", "► " + After_DrvLoad); }
                                                                 {
@@ -197,8 +196,8 @@ namespace PeShell
                                                                     if (After_DrvLoad.IndexOf("Unable to load") > -1)
                                                                     {
                                                                         Add_Row(18, "", "ERROR", After_DrvLoad, "error");
-                                                                        string ErnumResult = GetErrorNumber(After_DrvLoad);
-                                                                        switch (ErnumResult)
+                                                                        string ErrorNumber = GetErrorNumber(After_DrvLoad);
+                                                                        switch (ErrorNumber)
                                                                         {
                                                                             //Existing error code
                                                                             case "0x80070070":
@@ -215,8 +214,8 @@ namespace PeShell
                                                                                 break;
                                                                             //Not Existing error code
                                                                             default:
-                                                                                Add_Row(14, "", ErnumResult + " :", "Unknown  error - please, send log to developer.  :)", "");
-                                                                                LogThis("► Drvload", "► " + ErnumResult + " : Unknown error - please, send log to developer.  :)");
+                                                                                Add_Row(14, "", ErrorNumber + " :", "Unknown  error - please, send log to developer.  :)", "");
+                                                                                LogThis("► Drvload", "► " + ErrorNumber + " : Unknown error - please, send log to developer.  :)");
                                                                                 break;
                                                                         }
                                                                     }
@@ -265,11 +264,11 @@ namespace PeShell
                                                             {
                                                                 if (Devcon_Before_inf.IndexOf(line) == -1)
                                                                 {
-                                                                    string[] StrNewHD = line.Split(':');
-                                                                    LogThis("► Device", "► " + StrNewHD[1].Trim());
-                                                                    Add_Row(18, "", "New device :", StrNewHD[1].Trim(), "newdevice");
-                                                                    LogThis("► HwId", "► " + StrNewHD[0].Trim());
-                                                                    Add_Row(18, "", "(Hw Id :", StrNewHD[0].Trim() + ")", "hwid");
+                                                                    string[] NewDevice = line.Split(':');
+                                                                    LogThis("► Device", "► " + NewDevice[1].Trim());
+                                                                    Add_Row(18, "", "New device :", NewDevice[1].Trim(), "newdevice");
+                                                                    LogThis("► HwId", "► " + NewDevice[0].Trim());
+                                                                    Add_Row(18, "", "(Hw Id :", NewDevice[0].Trim() + ")", "hwid");
                                                                 }
                                                             }
                                                         }
@@ -438,7 +437,7 @@ namespace PeShell
         /// ///////////////////////////////////////////////////////////////////////////////
 
         // Enable drag for windows Drivers
-        private void Drag_Win_Settings_MouseDown(object sender, MouseButtonEventArgs e)
+        private void Drag_Win_Drivers_MouseDown(object sender, MouseButtonEventArgs e)
         {
             DragMove();
             Check_horizontal_Position();
