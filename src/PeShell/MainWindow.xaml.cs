@@ -269,11 +269,8 @@ namespace PeShell
             }
 
             // application de pourcentage
-            double Ow = Math.Truncate(MainScreenWidth * PercentWidth / 100);
-            double Oh = Math.Truncate(MainScreenHeight * PercentHeight / 100);
-
-            MyWindow.Width = Ow;
-            MyWindow.Height = Oh;
+            MyWindow.Width = Math.Truncate(MainScreenWidth * PercentWidth / 100);
+            MyWindow.Height = Math.Truncate(MainScreenHeight * PercentHeight / 100);
 
             // Set AutoHide Mode
             if (AutoHide) { HideMainWindows(); }
@@ -373,7 +370,7 @@ namespace PeShell
         {
 
             int PathNumber = PathIcon.Where(s => s != null).Count();  // count real path
-            string QicKPath;
+            string QuickPath;
 
             Grid[] QGridIco = new Grid[PathNumber];
             Array.Clear(QGridIco, 0, QGridIco.Length);
@@ -381,8 +378,8 @@ namespace PeShell
             // Create QuickIcon
             for (int i = 0; i < PathNumber; i++)
             {
-                QicKPath = PathIcon[i];
-                if (QicKPath.StartsWith(@"\")) { QicKPath = Settings.RootPath + QicKPath; }
+                QuickPath = PathIcon[i];
+                if (QuickPath.StartsWith(@"\")) { QuickPath = Settings.RootPath + QuickPath; }
 
                 QGridIco[i] = new Grid();
                 QGridIco[i].Name = "GridIco" + i;
@@ -392,14 +389,14 @@ namespace PeShell
                 Button MyButtonPath = new Button();
                 MyButtonPath.Click += LaunchQuickIcon;
 
-                MyButtonPath.Tag = QicKPath;
-                MyButtonPath.ToolTip = QicKPath;
+                MyButtonPath.Tag = QuickPath;
+                MyButtonPath.ToolTip = QuickPath;
 
                 Image MyImagePath = new Image();
 
-                if (File.Exists(QicKPath))
+                if (File.Exists(QuickPath))
                 {
-                    Icon iconForFile = System.Drawing.Icon.ExtractAssociatedIcon(QicKPath);
+                    Icon iconForFile = System.Drawing.Icon.ExtractAssociatedIcon(QuickPath);
                     Bitmap bmp = iconForFile.ToBitmap();
 
                     MemoryStream stream = new MemoryStream();
@@ -409,7 +406,7 @@ namespace PeShell
 
                     PngBitmapDecoder decoder = new PngBitmapDecoder(stream, BitmapCreateOptions.None, BitmapCacheOption.Default);
                     MyImagePath.Source = decoder.Frames[0];
-                    MyImagePath.ToolTip = Path.GetFileNameWithoutExtension(QicKPath);
+                    MyImagePath.ToolTip = Path.GetFileNameWithoutExtension(QuickPath);
                 }
                 else
                 {

@@ -513,8 +513,8 @@ namespace PeShell
             Microsoft.Win32.RegistryKey ReferenceKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control");
             if (ReferenceKey != null)
             {
-                object Iram_Drv = ReferenceKey.GetValue("PEBootType");
-                if (Iram_Drv != null) // Key detecté si Booté en PeBootType
+                object BootType = ReferenceKey.GetValue("PEBootType");
+                if (BootType != null) // Key detecté si Booté en PeBootType
                 {
                     OS_Boot_Drive.Text = ReferenceKey.GetValue("PEBootRamdiskSourceDrive").ToString();
 

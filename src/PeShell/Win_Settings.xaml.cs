@@ -211,11 +211,11 @@ namespace PeShell
 
             if (sender.GetType().Name == "Image")
             {
-                WichInfo = (sender as Image).Name.ToString().Replace("_On", "").Replace("_Off", "").ToString();
+                WichInfo = (sender as Image).Name.Replace("_On", "").Replace("_Off", "");
             }
             if (sender.GetType().Name == "TextBlock")
             {
-                WichInfo = (sender as TextBlock).Name.ToString();
+                WichInfo = (sender as TextBlock).Name;
             }
 
             switch (WichInfo)
@@ -386,7 +386,7 @@ namespace PeShell
             NumericError = false;
             int chk_num;
             // CHECK NUMERIC %WIDTH
-            PercentWidth_isnumeric = int.TryParse(WidthAnswer.Text.ToString(), out chk_num);
+            PercentWidth_isnumeric = int.TryParse(WidthAnswer.Text, out chk_num);
             if (PercentWidth_isnumeric == false || chk_num < 50 || chk_num > 100)
             {
                 Main.Foreground = Brushes.Red; WidthAnswer.Foreground = Brushes.Red; WidthAnswer.BorderBrush = Brushes.Red;
@@ -394,7 +394,7 @@ namespace PeShell
             }
             else { Main.Foreground = Mybrush; WidthAnswer.Foreground = Mybrush; WidthAnswer.BorderBrush = Mybrush; TxtW2.Foreground = Mybrush; }
             // CHECK NUMERIC %HEIGHT
-            PercentHeight_isnumeric = int.TryParse(HeightAnswer.Text.ToString(), out chk_num);
+            PercentHeight_isnumeric = int.TryParse(HeightAnswer.Text, out chk_num);
             if (PercentHeight_isnumeric == false || chk_num < 3 || chk_num > 10)
             {
                 Main.Foreground = Brushes.Red; HeightAnswer.Foreground = Brushes.Red; HeightAnswer.BorderBrush = Brushes.Red;
@@ -407,7 +407,7 @@ namespace PeShell
             }
 
             // CHECK NUMERIC COMPUTER CAR
-            WMICar_isnumeric = int.TryParse(WMI_Car.Text.ToString(), out chk_num);
+            WMICar_isnumeric = int.TryParse(WMI_Car.Text, out chk_num);
             if (WMICar_isnumeric == false || chk_num < 4 || chk_num > 6)
             { AddDrivers.Foreground = Brushes.Red; 
                 WMI_Car.Foreground = Brushes.Red; WMI_Car.BorderBrush = Brushes.Red; TxtWMI.Visibility = Visibility.Visible; NumericError = true; }
@@ -424,8 +424,8 @@ namespace PeShell
             IniFile.WriteLine("[Display]");
             IniFile.WriteLine("AutoHide        = " + (AutoHide_On.Visibility == Visibility.Visible).ToString());
             IniFile.WriteLine("StartHide       = " + (StartHide_On.Visibility == Visibility.Visible).ToString());
-            IniFile.WriteLine("PercentWidth    = " + WidthAnswer.Text.ToString());
-            IniFile.WriteLine("PercentHeight   = " + HeightAnswer.Text.ToString());IniFile.WriteLine("");
+            IniFile.WriteLine("PercentWidth    = " + WidthAnswer.Text);
+            IniFile.WriteLine("PercentHeight   = " + HeightAnswer.Text);IniFile.WriteLine("");
 
             IniFile.WriteLine("[TaskBar Icons]");
             IniFile.WriteLine("TaskKeyboard    = " + (Task_Keyboard_On.Visibility == Visibility.Visible).ToString());
@@ -478,8 +478,8 @@ namespace PeShell
         private void WMI_Default_Search(object sender, RoutedEventArgs e)
         {
             WMI_Car.Text = DefaultSetWMICar.ToString();
-            WMI_Item.Text = DefaultSetWMIItem.ToString();
-            WMI_Class.Text = DefaultSetWMIClass.ToString();
+            WMI_Item.Text = DefaultSetWMIItem;
+            WMI_Class.Text = DefaultSetWMIClass;
             Wmi_Refresh.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
         }
         private void WMI_Local_Refresh(object sender, RoutedEventArgs e)
@@ -507,7 +507,7 @@ namespace PeShell
                     int chk_num;
 
                     try { string SearchString = mo.GetPropertyValue(WMI_Item.Text).ToString();
-                        WMICar_isnumeric = int.TryParse(WMI_Car.Text.ToString(), out chk_num);
+                        WMICar_isnumeric = int.TryParse(WMI_Car.Text, out chk_num);
 
                         if (WMICar_isnumeric == false || chk_num < 4 || chk_num > 6)
                         {
